@@ -51,7 +51,7 @@ public class KNmPisptTests : IDisposable
     }
 
     // What the stand-in writes to its console while the call runs.
-    static string Console(Action call)
+    static string ConsoleOutput(Action call)
     {
         var before = System.Console.Out;
         var output = new StringWriter();
@@ -128,7 +128,7 @@ public class KNmPisptTests : IDisposable
         object ownerData = null, parameters = "p1";
         Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("orders", new byte[] { 1, 2 }, 0, out errorCount, ref ownerData));
         Assert.Equal(0, errorCount);
-        Assert.Contains("ana: AS_Execute(orders:delete:p1)", Console(() => server.AS_Execute("orders", "delete", ref parameters, ref ownerData)));
+        Assert.Contains("ana: AS_Execute(orders:delete:p1)", ConsoleOutput(() => server.AS_Execute("orders", "delete", ref parameters, ref ownerData)));
     }
 
     [Fact]
@@ -140,11 +140,11 @@ public class KNmPisptTests : IDisposable
         Assert.Equal(2, server.Generic(new object[] { "a", 1 }, out dataOut));
         Assert.Equal(new object[] { "a", 1 }, (object[])dataOut);
         Assert.InRange(server.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
-        Assert.Contains("ana: ActualizarSalidas(P01)", Console(() => server.ActualizarSalidas("P01")));
+        Assert.Contains("ana: ActualizarSalidas(P01)", ConsoleOutput(() => server.ActualizarSalidas("P01")));
         server.BuscarPathProgramaArreglo(new object[] { "P01", "P02" }, "q", "A", "ana", out dataOut);
         Assert.Equal(new object[] { "ana:A:P01:q", "ana:A:P02:q" }, (object[])dataOut);
         Assert.Equal(3, server.GenerarRMT(new object[] { 1, 2, 3 }));
-        Assert.Contains("ana: AsignaEmpresa(E1)", Console(() => server.AsignaEmpresa(new object[] { "E1" })));
+        Assert.Contains("ana: AsignaEmpresa(E1)", ConsoleOutput(() => server.AsignaEmpresa(new object[] { "E1" })));
         Assert.Equal(1, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
         Assert.Equal(new object[] { "select 1" }, (object[])dataOut);
         Assert.Equal("", error);
