@@ -53,11 +53,11 @@ public class KNmPisptTests : IDisposable
     // What the stand-in writes to its console while the call runs.
     static string ConsoleOutput(Action call)
     {
-        var before = System.Console.Out;
+        var before = Console.Out;
         var output = new StringWriter();
-        System.Console.SetOut(output);
+        Console.SetOut(output);
         try { call(); }
-        finally { System.Console.SetOut(before); }
+        finally { Console.SetOut(before); }
         return output.ToString();
     }
 
