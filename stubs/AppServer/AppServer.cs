@@ -145,7 +145,7 @@ namespace AppServer
         public void AsignaEmpresa(object[] pDataIN)
         {
             Check();
-            Log("AsignaEmpresa", pDataIN);
+            Log("AsignaEmpresa", (object)pDataIN);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
