@@ -53,8 +53,9 @@ namespace KNmPisptBD
         #region MIDAS.DLL
 
         /// <summary>
-        /// On a communication failure or timeout this reconnects, logs in again and repeats the
-        /// call once; a second failure escapes the handler without being wrapped as a COMException.
+        /// On a communication failure this reconnects, logs in again and repeats the call once; a
+        /// second failure escapes the handler without being wrapped as a COMException. A timeout
+        /// reconnects and logs in again too, but is reported, since the server may have applied it.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -88,16 +89,11 @@ namespace KNmPisptBD
                 }
                 else { return Data; }
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex2)
             {
                 InicializaServer();
 
-                object Data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (Data == null)
-                {
-                    return DBNull.Value;
-                }
-                else { return Data; }
+                throw new System.Runtime.InteropServices.COMException(ex2.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -522,8 +518,8 @@ namespace KNmPisptBD
         }
 
         /// <summary>
-        /// Retried once after reconnecting on a lost connection or timeout, like AS_ApplyUpdates,
-        /// so the SQL can run twice if the first call reached the server.
+        /// Retried once after reconnecting on a lost connection, like AS_ApplyUpdates; a timeout
+        /// reconnects too but is reported, since the server may already have run the SQL.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -549,15 +545,11 @@ namespace KNmPisptBD
                 pDataOUT = dataOut;
                 return Data;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex2)
             {
                 InicializaServer();
 
-                object[] dataIn = (object[])pDataIN;
-                object[] dataOut;
-                int Data = com.EjecutarSQL(dataIn, out dataOut, out pStError);
-                pDataOUT = dataOut;
-                return Data;
+                throw new System.Runtime.InteropServices.COMException(ex2.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -587,7 +579,9 @@ namespace KNmPisptBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Always builds a new channel; the previous one is not closed.
+            // Always builds a new channel; the previous one is aborted, since it may be faulted.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 

@@ -165,9 +165,17 @@ public class KNmPisptTests : IDisposable
         int recsOut;
         object parameters = "a", ownerData = null;
         Assert.Equal("orders:select:a", server.AS_GetRecords("orders", -1, out recsOut, 0, "select", ref parameters, ref ownerData));
+
+        // Mono reports the first call after a restart as a timeout. A write that times out may
+        // have reached the server: it logs in again but is reported, not sent twice.
+        RestartHost();
+        int errorCount;
+        Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => server.AS_ApplyUpdates("orders", new byte[] { 1 }, 0, out errorCount, ref ownerData)).Message);
+        Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("orders", new byte[] { 1 }, 0, out errorCount, ref ownerData));
         object dataOut;
         string error;
         RestartHost();
+        Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error)).Message);
         Assert.Equal(1, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
     }
 
