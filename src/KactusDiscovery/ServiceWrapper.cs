@@ -3,16 +3,15 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a channel of T to the app server at net.tcp://valueA:valueB/, where valueA is the host
-    /// name and valueB the port.
+    /// Opens a channel of T to the app server at net.tcp://host:port/.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            Channel = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/")).CreateChannel();
+            Channel = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress("net.tcp://" + host + ":" + port + "/")).CreateChannel();
         }
     }
 }
