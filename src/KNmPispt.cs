@@ -471,8 +471,7 @@ namespace KNmPisptBD
             try
             {
                 object[] dataIn = (object[])pDataIN;
-                int Data = com.GenerarRMT(dataIn);
-                return Data;
+                return com.GenerarRMT(dataIn);
             }
             catch (FaultException e)
             {
